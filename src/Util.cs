@@ -105,8 +105,8 @@ namespace Common
         {
             try
             {
-                Regex regex = new Regex(@"(https?)://[a-zA-Z0-9-_]+(:\d+)(/STS)");
-                string configContentUpdated = regex.Replace(configContent, string.Format("http://{0}:{1}/STS", server, port));
+                Regex regex = new Regex(@"(https?)://[a-zA-Z0-9-_.]+(:\d+)(/STS)");
+                string configContentUpdated = regex.Replace(configContent, string.Format("$1://{0}:{1}/STS", server, port));
                 return configContentUpdated;
             }
             catch (Exception ex)

@@ -100,10 +100,12 @@ namespace Common.Tests
         [Fact]
         public void SetConfigSTSStoresKeysAndRewritesTokenServiceAddresses()
         {
+            Util.SetConfigSTS("sts.example.com", "9443", folder, Component);
+            Assert.Equal("https://sts.example.com:9443/STS/Issue.svc", Util.GetConfigSetting("Issue", folder, Component));
             Util.SetConfigSTS("stshost", "9443", folder, Component);
             Assert.Equal("stshost", Util.GetConfigSetting("STSServer", folder, Component));
             Assert.Equal("9443", Util.GetConfigSetting("STSPort", folder, Component));
-            Assert.Equal("http://stshost:9443/STS/Issue.svc", Util.GetConfigSetting("Issue", folder, Component));
+            Assert.Equal("https://stshost:9443/STS/Issue.svc", Util.GetConfigSetting("Issue", folder, Component));
             Assert.Equal("http://data-host:8080/Data.svc", Util.GetConfigSetting("Data", folder, Component));
         }
 
