@@ -91,7 +91,7 @@ namespace Common
 
                 // The text is read only after both saves, so the rewrite starts from content that
                 // already holds the new keys.
-                string path = DllPath + @"\" + DllFile + ".config"; ;
+                string path = DllPath + @"\" + DllFile + ".config";
                 string configContent = System.IO.File.ReadAllText(path);
                 System.IO.File.WriteAllText(path, ReplaceSTSEndpoint(configContent, server, port));
             }
