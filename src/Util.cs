@@ -106,8 +106,7 @@ namespace Common
             try
             {
                 Regex regex = new Regex(@"(https?)://[a-zA-Z0-9-_.]+(:\d+)(/STS)");
-                string configContentUpdated = regex.Replace(configContent, string.Format("$1://{0}:{1}/STS", server, port));
-                return configContentUpdated;
+                return regex.Replace(configContent, string.Format("$1://{0}:{1}/STS", server, port));
             }
             catch (Exception ex)
             {
